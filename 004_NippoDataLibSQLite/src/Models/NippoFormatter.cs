@@ -26,8 +26,8 @@ namespace NippoDataLib.SQLite.Models
             config.EncodedStringFactory = new RawStringFactory();
             using (var service = RazorEngineService.Create(config))
             {
-                // Assigning WorkData here hooks the same items a second time, so their edits are
-                // saved once per model.
+                // Assigning WorkData here hooks the same items a second time, so the model is
+                // closed once the text is made.
                 var nippoModel = new NippoDataModel()
                 {
                     DBConnector = SelectedNippoDataModel.DBConnector,
@@ -41,6 +41,7 @@ namespace NippoDataLib.SQLite.Models
                 service.AddTemplate(templatePath, template);
                 service.Compile(templatePath, typeof(NippoDataModel));
                 var result = service.Run(templatePath, typeof(NippoDataModel), nippoModel);
+                nippoModel.Close();
 
                 //改行コードを修正
                 return result.Replace("\r\n", "\n");

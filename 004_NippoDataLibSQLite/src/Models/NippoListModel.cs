@@ -112,12 +112,13 @@ namespace NippoDataLib.SQLite.Models
 
             var ndQ = new NippoDataQuery(DBConnector);
 
-            // Only a row already in the list is refreshed; the overview here is not shortened as
-            // in Update.
+            // Only a row already in the list is refreshed; the overview is shortened as in
+            // Update.
             var baseItem = ndQ.LoadNippoTimeData(nippoId);
+            var overView = baseItem.Overview ?? "";
 
             item.Date = new DateTime().AddTicks(baseItem.NippoDate);
-            item.WorkOverview = baseItem.Overview;
+            item.WorkOverview = overView.Length > 75 ? overView.Substring(0, 75) + "..." : overView;
             item.WorkTime = ((decimal)(baseItem.TimeBase ?? 0) / new decimal(100)).ToString("0.00") + "H (" + ((decimal)(baseItem.TimeOver ?? 0) / new decimal(100)).ToString("0.00") + "H)";
         }
     }

@@ -392,8 +392,9 @@ namespace NippoDataLib.SQLite.Queries
                 cmd.Parameters["GYOMUNAME"].Value = gyomuName;
                 cmd.Prepare();
 
-                // ExecuteScalar yields null when no row matches, which the cast keeps as null.
-                long? LastWorkId = cmd.ExecuteScalar() as long?;
+                // WORK_DATA.ID is INT, so the ID comes back as Int32; ExecuteScalar yields null
+                // when no row matches, which the cast keeps as null.
+                long? LastWorkId = cmd.ExecuteScalar() as int?;
                 if (LastWorkId != null)
                 {
                     ret = (long)LastWorkId;

@@ -49,7 +49,8 @@ namespace NippoDataLib.SQLite.Updater.v2_0
 
                 "DROP VIEW WORK_VIEW;",
                 NippoDataLib.SQLite.DBModels.DBWorkView.GetCreateQuery(typeof(NippoDataLib.SQLite.DBModels.DBWorkView)),
-                NippoDataLib.SQLite.DBModels.DBNippoTimeView.GetCreateQuery()
+                NippoDataLib.SQLite.DBModels.DBNippoTimeView.GetCreateQuery(),
+                NippoDataLib.SQLite.Core.Queries.CoreCreateQuery.GetCreateQuery(typeof(NippoDataLib.SQLite.DBModels.DBMemoData))
             };
 
             // No rows are queued on this context, so SubmitChanges below has nothing to write;
@@ -72,6 +73,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
                 connection.Close();
             }
 
+            SetWorkLink(handler);
         }
 
         /// <summary>
