@@ -19,6 +19,7 @@ namespace HelpComponent.Views
             // the next line, or DataContext is set to null.
             SharedDIContainer.SatisfyImportsOnce(Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName, this);
             this.DataContext = ViewModel;
+            this.Loaded += (sender, e) => ViewModel.LoadedCommand.Execute(null);
         }
 
         /// <summary>
