@@ -62,9 +62,8 @@ namespace MailClientLib
             // written into each encoded-word.
             Encoding enc = Encoding.GetEncoding(50220);
 
-            // Both sender fields must be non-empty before anything else is built; a null value
-            // passes this check and fails later.
-            if (this.SenderAddr == "" || this.SenderName == "")
+            // Both sender fields must be set and non-empty before anything else is built.
+            if (string.IsNullOrEmpty(this.SenderAddr) || string.IsNullOrEmpty(this.SenderName))
             {
                 throw new Exception("メールの送信者情報が指定されていません。メール設定を行ってください。");
             }
@@ -126,9 +125,9 @@ namespace MailClientLib
 
             System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient();
 
-            // This check runs only after the message has been built, so a missing server is
-            // reported after any address parse errors.
-            if (this.SMTPServerAddr == "")
+            // This check runs only after the message has been built, so a missing (null or empty)
+            // server is reported after any address parse errors.
+            if (string.IsNullOrEmpty(this.SMTPServerAddr))
             {
                 throw new Exception("メールサーバーが指定されていません。メール設定を行ってください。");
             }
