@@ -25,12 +25,15 @@ namespace NippoDataLib.Tests
             };
         }
 
-        [Fact]
-        public void SendMailDeliversOverSmtp()
+        [Theory]
+        [InlineData(1, "X-Priority: 1")]
+        [InlineData(0, "Priority: normal")]
+        [InlineData(-2, "X-Priority: 5")]
+        public void SendMailDeliversOverSmtp(int priority, string priorityHeader)
         {
             var receiver = new SmtpReceiver();
             var client = NewClient(receiver.Port);
-            client.Priority = 1;
+            client.Priority = priority;
             client.SendMail();
             receiver.Wait();
 
@@ -41,7 +44,7 @@ namespace NippoDataLib.Tests
             Assert.Contains("From: \"" + MailClient.EncodeMailHeader("日報 太郎", enc) + "\" <sender@example.com>", data);
             Assert.Contains("To: \"" + MailClient.EncodeMailHeader("上司", enc) + "\" <boss@example.com>", data);
             Assert.Contains("Subject: " + MailClient.EncodeMailHeader("日報 4/1", enc), data);
-            Assert.Contains("X-Priority: 1", data);
+            Assert.Contains(priorityHeader, data);
             Assert.Contains("本日の業務\r\nDesign", data);
         }
 
