@@ -58,12 +58,13 @@ namespace NippoDataLib.Tests
             model.MoveItemDown(model.WorkData[0]);
             model.MoveItemUp(model.WorkData[0]);
             model.MoveItemDown(model.WorkData[2]);
-            model.WorkData.Remove(model.WorkData[0]);
+            model.WorkData.Remove(model.WorkData[1]);
             model.WorkData.Add(new DBWorkView() { NippoID = model.NippoData.ID, GyomuName = "D" });
 
-            Assert.Equal(new[] { "A", "B", "D" }, model.WorkData.Select(work => work.GyomuName));
+            Assert.Equal(new[] { "C", "B", "D" }, model.WorkData.Select(work => work.GyomuName));
             var stored = new WorkDataQuery(db.Connector).LoadWorkViewFromNippoId(model.NippoData.ID);
-            Assert.Equal(new[] { "A", "B", "D" }, stored.Select(work => work.GyomuName));
+            Assert.Equal(new[] { "C", "B", "D" }, stored.Select(work => work.GyomuName));
+            Assert.Equal("C, B, D", new NippoDataQuery(db.Connector).LoadNippoTimeData(model.NippoData.ID).Overview);
         }
 
         [Fact]

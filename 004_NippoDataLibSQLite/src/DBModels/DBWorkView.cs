@@ -6,7 +6,8 @@ namespace NippoDataLib.SQLite.DBModels
 {
     /// <summary>
     /// 作業ビュー (WORK_VIEW): WORK_DATA's columns with its report's date and holiday flag; each
-    /// property raises PropertyChanged when set, and the text columns start empty.
+    /// property raises PropertyChanged when set, and the text columns start empty. LINQ to SQL
+    /// maps no column declared in a base class, so WORK_DATA's columns stand here again.
     /// </summary>
     [Table(Name = "WORK_VIEW")]
     public class DBWorkView

@@ -23,20 +23,17 @@ namespace NippoDataLib.SQLite.Core.Views
         /// </summary>
         public static CompositionContainer GetContainer(string folder, DBConnector connector)
         {
-            lock (_containers)
+            if (!_containers.ContainsKey(folder) || (connector != null && connector != _connectors[folder]))
             {
-                if (!_containers.ContainsKey(folder) || (connector != null && connector != _connectors[folder]))
+                var container = new CompositionContainer(GetCatalog(folder));
+                if (connector != null)
                 {
-                    var container = new CompositionContainer(GetCatalog(folder));
-                    if (connector != null)
-                    {
-                        container.ComposeExportedValue("ApplicationDBConnector", connector);
-                    }
-                    _containers[folder] = container;
-                    _connectors[folder] = connector;
+                    container.ComposeExportedValue("ApplicationDBConnector", connector);
                 }
-                return _containers[folder];
+                _containers[folder] = container;
+                _connectors[folder] = connector;
             }
+            return _containers[folder];
         }
 
         public static void SatisfyImportsOnce(string folder, object part)
