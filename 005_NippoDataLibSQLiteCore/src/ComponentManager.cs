@@ -54,12 +54,12 @@ namespace NippoDataLib.SQLite.Core
         /// </summary>
         public static DBVersion InstallDB(IDBConnector connector, string contract, string componentName, DBVersion componentVersion, UpdateMessageHandler handler)
         {
-            var installed = GetInstalledVersion(connector, componentName);
+            var versionQuery = new VersionQuery(connector);
+            var installed = versionQuery.GetVersion(componentName);
             var constructors = SharedDIContainer.GetContainer(CoreFolder, null)
                 .GetExports<IDBConstructor, IDictionary<string, object>>(contract)
                 .OrderBy(export => (int)export.Metadata["Version"]).Select(export => export.Value).ToList();
 
-            var versionQuery = new VersionQuery(connector);
             if (installed == null && constructors.Count > 0)
             {
                 var newest = constructors.Last();
@@ -70,7 +70,7 @@ namespace NippoDataLib.SQLite.Core
             }
             else if (installed != null)
             {
-                foreach (var constructor in constructors.Where(constructor => constructor.ConstructorDBVersion.CompareTo(installed) > 0))
+                foreach (var constructor in constructors.Where(constructor => constructor.ConstructorDBVersion.CompareTo(installed) > 0).ToList())
                 {
                     constructor.SetDBConnector(connector);
                     constructor.Update(handler);
