@@ -81,12 +81,15 @@ namespace NippoDataLib.Tests
             config.SMTPServer = server;
             config.PortNo = 2525;
             config.SenderAddress = "sender@example.com";
+            config.Password = "pass word";
 
             MailSettings.Default.Reload();
+            Assert.DoesNotContain("pass word", MailSettings.Default.Password);
             var next = new MailConfigModel();
             Assert.Equal(server, next.SMTPServer);
             Assert.Equal(2525, next.PortNo);
             Assert.Equal("sender@example.com", next.SenderAddress);
+            Assert.Equal("pass word", next.Password);
         }
     }
 }

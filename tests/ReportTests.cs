@@ -122,6 +122,7 @@ namespace NippoDataLib.Tests
             var third = new NippoDataModel() { DBConnector = db.Connector };
             third.Create(TestDB.Day3, second.NippoData.ID, "Nippo");
             var secondId = second.NippoData.ID;
+            var secondWorkId = second.WorkData[0].ID;
 
             second.DeleteNippoData();
 
@@ -130,6 +131,10 @@ namespace NippoDataLib.Tests
             Assert.False(reports.ExistNippoData(secondId));
             var works = new WorkDataQuery(db.Connector);
             Assert.Empty(works.LoadWorkDataFromNippoId(secondId));
+            Assert.Equal(first.WorkData[0].ID, works.LoadWorkDataFromWorkId(third.WorkData[0].ID).WorkLink);
+
+            // A work that is gone already is deleted as nothing.
+            works.DeleteWorkData(secondWorkId);
             Assert.Equal(first.WorkData[0].ID, works.LoadWorkDataFromWorkId(third.WorkData[0].ID).WorkLink);
         }
 

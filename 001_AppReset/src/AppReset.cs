@@ -40,7 +40,7 @@ namespace AppReset
             }
 
             // The tool is restarted whether or not the copy succeeded.
-            Process.Start("NippoGenerator2018.exe");
+            Process.Start(file);
         }
     }
 }

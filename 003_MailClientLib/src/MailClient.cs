@@ -137,10 +137,15 @@ namespace MailClientLib
             client.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
             client.Credentials = new NetworkCredential(this.SMTPUserName, this.SMTPPassword);
 
-            client.Send(oMsg);
-
-            oMsg.Dispose();
-            client.Dispose();
+            try
+            {
+                client.Send(oMsg);
+            }
+            finally
+            {
+                oMsg.Dispose();
+                client.Dispose();
+            }
         }
 
         public bool OpenMailer(TextOverConfirmHandler handler)

@@ -107,7 +107,14 @@ namespace HelpComponent.ViewModels
             VersionText = string.Format("{0} Ver.{1}\r\n{2}\r\n[著作権]\r\n{3}\r\n\r\n[連絡先]\r\nhttp://vendor.example/\r\nsupport@vendor.example", assemblyTitleAttribute.Title, verno, other, assemblyCopyrightAttribute.Copyright);
 
             // EULA
-            EulaText = File.ReadAllText("license.txt");
+            try
+            {
+                // As with the readme, a missing licence file is ignored without error.
+                EulaText = File.ReadAllText("license.txt");
+            }
+            catch (Exception)
+            {
+            }
 
             // Third party license
             try

@@ -330,7 +330,7 @@ namespace NippoDataLib.SQLite.Queries
         public bool DeleteWorkData(long workId)
         {
             // Loaded before the connection opens here, since the load opens and closes the
-            // connection itself; a missing ID leaves this null.
+            // connection itself; a missing ID leaves this null, and nothing is deleted.
             var workData = this.LoadWorkDataFromWorkId(workId);
             var ret = false;
 
@@ -341,7 +341,7 @@ namespace NippoDataLib.SQLite.Queries
 
                 // Entries that pointed at the deleted entry are re-pointed to the entry it pointed
                 // at, so the chain of links skips it and keeps its order.
-                if (workData.WorkLink != null)
+                if (workData?.WorkLink != null)
                 {
                     string sql = "UPDATE WORK_DATA SET WORK_LINK=? WHERE WORK_LINK=?";
                     cmd.CommandText = sql;

@@ -1,4 +1,7 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Security.Cryptography;
+using System.Text;
 using Prism.Mvvm;
 
 namespace NippoDataLib.SQLite.Core.Models
@@ -25,13 +28,18 @@ namespace NippoDataLib.SQLite.Core.Models
         public MailConfigModel()
         {
             // Upgrade carries settings over from a previous application version, so it must run
-            // before the values are read.
-            Properties.MailSettings.Default.Upgrade();
+            // before the values are read, and only on the first start of a new version.
+            if (Properties.MailSettings.Default.UpgradeRequired)
+            {
+                Properties.MailSettings.Default.Upgrade();
+                Properties.MailSettings.Default.UpgradeRequired = false;
+                Properties.MailSettings.Default.Save();
+            }
             IsDirectSend = Properties.MailSettings.Default.IsDirectSend;
             SMTPServer = Properties.MailSettings.Default.SMTPServer;
             PortNo = Properties.MailSettings.Default.PortNo;
             MailAccountName = Properties.MailSettings.Default.MailAccountName;
-            Password = Properties.MailSettings.Default.Password;
+            Password = Unprotect(Properties.MailSettings.Default.Password);
             SenderName = Properties.MailSettings.Default.SenderName;
             SenderAddress = Properties.MailSettings.Default.SenderAddress;
 
@@ -50,11 +58,34 @@ namespace NippoDataLib.SQLite.Core.Models
             Properties.MailSettings.Default.SMTPServer = SMTPServer;
             Properties.MailSettings.Default.PortNo = PortNo;
             Properties.MailSettings.Default.MailAccountName = MailAccountName;
-            Properties.MailSettings.Default.Password = Password;
+            Properties.MailSettings.Default.Password = Protect(Password);
             Properties.MailSettings.Default.SenderName = SenderName;
             Properties.MailSettings.Default.SenderAddress = SenderAddress;
             Properties.MailSettings.Default.Save();
         }
+        /// <summary>
+        /// The password is saved encrypted for the current user.
+        /// </summary>
+        private static string Protect(string password)
+        {
+            return string.IsNullOrEmpty(password) ? password : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// A password saved before it was encrypted is read as it stands.
+        /// </summary>
+        private static string Unprotect(string saved)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(saved), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception)
+            {
+                return saved;
+            }
+        }
+
         private bool _idDirectSend;
         public bool IsDirectSend
         {

@@ -10,6 +10,14 @@ namespace NippoDataLib.SQLite.Core.Properties
         public static MailSettings Default { get; } = (MailSettings)Synchronized(new MailSettings());
 
         [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool UpgradeRequired
+        {
+            get { return (bool)this["UpgradeRequired"]; }
+            set { this["UpgradeRequired"] = value; }
+        }
+
+        [UserScopedSetting]
         [DefaultSettingValue("False")]
         public bool IsDirectSend
         {
