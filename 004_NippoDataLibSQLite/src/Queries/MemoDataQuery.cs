@@ -131,7 +131,7 @@ namespace NippoDataLib.SQLite.Queries
             // GetNewMemoId opens and closes the same connection itself, so it has to run before
             // the connection is opened below.
             var context = new DataContext(this.Connection);
-            var intertTarget = new DBMemoData()
+            var insertTarget = new DBMemoData()
             {
                 ID = this.GetNewMemoId(),
                 NippoID = nippoId,
@@ -146,7 +146,7 @@ namespace NippoDataLib.SQLite.Queries
                 command.ExecuteNonQuery();
 
                 // データベースに発行したSQLを反映させる
-                context.GetTable<DBMemoData>().InsertOnSubmit(intertTarget);
+                context.GetTable<DBMemoData>().InsertOnSubmit(insertTarget);
                 context.SubmitChanges();
 
                 this.Connection.Close();
@@ -154,7 +154,7 @@ namespace NippoDataLib.SQLite.Queries
 
             // The returned ID is the one computed before the insert, not one assigned by the
             // database.
-            return intertTarget.ID;
+            return insertTarget.ID;
         }
 
         /// <summary>

@@ -48,9 +48,8 @@ namespace NippoDataLib.SQLite.Queries
 
             long result = -1;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
 
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
@@ -74,7 +73,7 @@ namespace NippoDataLib.SQLite.Queries
                 {
                     result = newId.Value;
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -90,13 +89,10 @@ namespace NippoDataLib.SQLite.Queries
 
             List<DBNippoData> result = new List<DBNippoData>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoData> table = dc.GetTable<DBNippoData>();
-
-                IQueryable<long> idSequence = table.Select(row => row.ID);
-
 
                 // The date must match exactly in ticks, so a DateTime that carries a time of day
                 // finds nothing. The & is the non-short-circuit AND, but in the translated SQL
@@ -106,7 +102,7 @@ namespace NippoDataLib.SQLite.Queries
                 {
                     result = query.ToList();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -117,20 +113,17 @@ namespace NippoDataLib.SQLite.Queries
 
             DBNippoData result = null;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoData> table = dc.GetTable<DBNippoData>();
-
-                IQueryable<long> idSequence = table.Select(row => row.ID);
-
 
                 var query = table.Where(row => row.ID == nippoId);
                 if (query.Any())
                 {
                     result = query.SingleOrDefault();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -140,7 +133,7 @@ namespace NippoDataLib.SQLite.Queries
         {
             long id = dbNippoData.ID;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
@@ -154,7 +147,7 @@ namespace NippoDataLib.SQLite.Queries
                     data.SetValue(dbNippoData);
                 }
                 dc.SubmitChanges();
-                connection.Close();
+                command.Close();
             }
 
             return true;
@@ -172,7 +165,7 @@ namespace NippoDataLib.SQLite.Queries
 
             long result = 0;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
                 //次のIDを加算
                 var idSequence = dc.GetTable<DBNippoData>().Select(row => row.ID);
@@ -185,7 +178,7 @@ namespace NippoDataLib.SQLite.Queries
                 {
                     result = idSequence.Max() + 1;
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -199,16 +192,15 @@ namespace NippoDataLib.SQLite.Queries
             //keyを登録する
             nippoData.ID = GetNewNippoId();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
                 dc.GetTable<DBNippoData>().InsertOnSubmit(nippoData);
                 dc.SubmitChanges();
 
-                connection.Close();
+                command.Close();
             }
 
             return nippoData.ID;
@@ -218,14 +210,14 @@ namespace NippoDataLib.SQLite.Queries
         {
             bool result = false;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoData> table = dc.GetTable<DBNippoData>();
 
                 result = table.Where(row => row.ID == nippoId).Any();
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -238,7 +230,7 @@ namespace NippoDataLib.SQLite.Queries
 
             List<long> result = new List<long>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
@@ -254,7 +246,7 @@ namespace NippoDataLib.SQLite.Queries
                 {
                     result = idSequence.ToList();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -282,13 +274,12 @@ namespace NippoDataLib.SQLite.Queries
         {
             bool result = false;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
 
                 // With foreign keys on, SQLite enforces the references that point at NIPPO_DATA
                 // when the row is deleted.
-                command.CommandText = "PRAGMA foreign_keys = ON;"; ;
+                command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
                 string query = @"delete from NIPPO_DATA where ID=?";
@@ -297,7 +288,7 @@ namespace NippoDataLib.SQLite.Queries
                 command.Parameters[0].Value = nippoId;
                 command.Prepare();
                 command.ExecuteNonQuery();
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -313,20 +304,17 @@ namespace NippoDataLib.SQLite.Queries
 
             List<DBNippoTimeView> result = new List<DBNippoTimeView>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoTimeView> table = dc.GetTable<DBNippoTimeView>();
-
-                IQueryable<long> idSequence = table.Select(row => row.ID);
-
 
                 var query = table.Where(row => (row.NippoDate == date.Ticks) & row.NippoType == type);
                 if (query.Any())
                 {
                     result = query.ToList();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -337,13 +325,10 @@ namespace NippoDataLib.SQLite.Queries
 
             DBNippoTimeView result = null;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoTimeView> table = dc.GetTable<DBNippoTimeView>();
-
-                IQueryable<long> idSequence = table.Select(row => row.ID);
-
 
                 var query = table.Where(row => row.ID == nippoId);
                 if (query.Any())
@@ -357,7 +342,7 @@ namespace NippoDataLib.SQLite.Queries
                     if (!result.TimeOver.HasValue)
                         result.TimeOver = 0;
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -381,20 +366,20 @@ namespace NippoDataLib.SQLite.Queries
 
             List<DBNippoTimeView> result = new List<DBNippoTimeView>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
                 Table<DBNippoTimeView> table = dc.GetTable<DBNippoTimeView>();
 
-                IQueryable<DBNippoTimeView> idSequence = null;
-                idSequence = table
+                IQueryable<DBNippoTimeView> query = null;
+                query = table
                     .Where(row => row.NippoDate >= tickFrom && row.NippoDate <= tickTill && row.NippoType==type)
                     .OrderBy(row => row.NippoDate);
 
-                if (idSequence.Any())
+                if (query.Any())
                 {
-                    result = idSequence.ToList();
+                    result = query.ToList();
                     // Nulls are replaced with 0 only when rows were found, so an empty result
                     // stays an empty list.
                     foreach (var item in result)
@@ -405,7 +390,7 @@ namespace NippoDataLib.SQLite.Queries
                             item.TimeOver = 0;
                     }
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;

@@ -116,7 +116,6 @@ namespace NippoDataLib.SQLite.Queries
             {
                 var dc = new DataContext(Connection);
                 var table = dc.GetTable<DBWorkView>();
-                var works = table.Select(row => row.ID);
                 var workOrders = table.Where(row => row.NippoID == nippoId).OrderBy(row => row.WorkOrder);
                 if (workOrders.Any())
                 {
@@ -135,11 +134,10 @@ namespace NippoDataLib.SQLite.Queries
             {
                 var dc = new DataContext(Connection);
                 var table = dc.GetTable<DBWorkView>();
-                var works = table.Select(row => row.ID);
-                var work1 = table.Where(row => row.ID == workId);
-                if (work1.Any())
+                var works = table.Where(row => row.ID == workId);
+                if (works.Any())
                 {
-                    dbWorkView = work1.SingleOrDefault();
+                    dbWorkView = works.SingleOrDefault();
                 }
                 Connection.Close();
             }
@@ -158,7 +156,6 @@ namespace NippoDataLib.SQLite.Queries
             {
                 var dc = new DataContext(Connection);
                 var table = dc.GetTable<DBWorkData>();
-                var works = table.Select(row => row.ID);
                 var workOrders = table.Where(row => row.NippoID == nippoId).OrderBy(row => row.WorkOrder);
                 if (workOrders.Any())
                 {
@@ -177,11 +174,10 @@ namespace NippoDataLib.SQLite.Queries
             {
                 var dc = new DataContext(Connection);
                 var table = dc.GetTable<DBWorkData>();
-                var works = table.Select(row => row.ID);
-                var work1 = table.Where(row => row.ID == workId);
-                if (work1.Any())
+                var works = table.Where(row => row.ID == workId);
+                if (works.Any())
                 {
-                    dbWorkData = work1.SingleOrDefault();
+                    dbWorkData = works.SingleOrDefault();
                 }
                 Connection.Close();
             }
@@ -287,7 +283,7 @@ namespace NippoDataLib.SQLite.Queries
                 if (works.Any())
                 {
                     // Stored times are hundredths of an hour, so a sum of 1250 gives 12.5 hours.
-                    totalRemain = (decimal)works.Sum(item => item.TimeOver) / 100m;
+                    totalRemain = works.Sum(item => item.TimeOver) / 100m;
                 }
                 else
                 {
@@ -313,10 +309,10 @@ namespace NippoDataLib.SQLite.Queries
                 if (works.Any())
                 {
                     int totalOver = works.Sum(item => item.TimeOver);
-                    int totalBest = works.Sum(item => item.TimeBase);
+                    int totalBase = works.Sum(item => item.TimeBase);
                     // On holidays both base and overtime count; e.g. 800 base plus 150 over gives
                     // 9.5 hours.
-                    totalRemain = (decimal)(totalOver + totalBest) / 100m;
+                    totalRemain = (totalOver + totalBase) / 100m;
                 }
                 else
                 {
@@ -394,10 +390,10 @@ namespace NippoDataLib.SQLite.Queries
 
                 // WORK_DATA.ID is INT, so the ID comes back as Int32; ExecuteScalar yields null
                 // when no row matches, which the cast keeps as null.
-                long? LastWorkId = cmd.ExecuteScalar() as int?;
-                if (LastWorkId != null)
+                long? lastWorkId = cmd.ExecuteScalar() as int?;
+                if (lastWorkId != null)
                 {
-                    ret = (long)LastWorkId;
+                    ret = lastWorkId;
                 }
                 Connection.Close();
             }

@@ -56,9 +56,8 @@ namespace NippoDataLib.SQLite.Updater.v2_0
             // No rows are queued on this context, so SubmitChanges below has nothing to write;
             // every change goes through the raw commands.
             DataContext dataContext = new DataContext(Connection);
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
@@ -70,7 +69,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
                     command.ExecuteNonQuery();
                 }
                 dataContext.SubmitChanges();
-                connection.Close();
+                command.Close();
             }
 
             SetWorkLink(handler);
@@ -88,9 +87,8 @@ namespace NippoDataLib.SQLite.Updater.v2_0
             string pastGyoumu = null;
             int linkId = 0;
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
@@ -121,7 +119,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
                     linkId = item.WorkID;
                     i++;
                 }
-                connection.Close();
+                command.Close();
             }
         }
 
@@ -135,7 +133,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
 
             List<long> result = new List<long>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
@@ -152,7 +150,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
                 {
                     result = idSequence.ToList();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -163,21 +161,18 @@ namespace NippoDataLib.SQLite.Updater.v2_0
 
             List<DBWorkData> result = new List<DBWorkData>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 DataContext dc = new DataContext(Connection);
                 Table<DBWorkData> table = dc.GetTable<DBWorkData>();
-
-                IQueryable<long> idSequence = table.Select(row => row.ID);
-
 
                 var query = table.Where(row => row.NippoID == nippoId);
                 if (query.Any())
                 {
                     result = query.ToList();
                 }
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -191,9 +186,8 @@ namespace NippoDataLib.SQLite.Updater.v2_0
         {
             List<WorkLinkData> result = new List<WorkLinkData>();
 
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
-                var command = connection;
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
@@ -218,7 +212,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
 
                 //終了処理
                 reader.Close();
-                connection.Close();
+                command.Close();
             }
 
             return result;
@@ -241,11 +235,10 @@ namespace NippoDataLib.SQLite.Updater.v2_0
             long id = dbWorkData.ID;
 
             //DBアクセス
-            using (var connection = new SQLiteCommand(Connection.OpenAndReturn()))
+            using (var command = new SQLiteCommand(Connection.OpenAndReturn()))
             {
 
                 //外部キーON
-                var command = connection;
                 command.CommandText = "PRAGMA foreign_keys = ON;";
                 command.ExecuteNonQuery();
 
@@ -263,7 +256,7 @@ namespace NippoDataLib.SQLite.Updater.v2_0
                 }
                 dc.SubmitChanges();
 
-                connection.Close();
+                command.Close();
             }
 
             return true;
