@@ -88,20 +88,20 @@ namespace HelpComponent.ViewModels
             }
 
             // Info
-            var ver = Assembly.GetEntryAssembly();
+            var assembly = Assembly.GetEntryAssembly();
 
-            var assemblyTitleAttribute = (AssemblyTitleAttribute)Attribute.GetCustomAttribute(ver, typeof(AssemblyTitleAttribute));
-            var assemblyCopyrightAttribute = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(ver, typeof(AssemblyCopyrightAttribute));
-            var verno = ver.GetName().Version;
+            var assemblyTitleAttribute = (AssemblyTitleAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyTitleAttribute));
+            var assemblyCopyrightAttribute = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyCopyrightAttribute));
+            var verno = assembly.GetName().Version;
 
             // Builds one line per installed component, each ending in "\n". For example, this
             // component adds "使用方法 Ver." followed by its version string. An empty list leaves the
             // line blank.
             var list = ComponentManager.GetComponentList(ComponentInfo.Connector);
             string other = "";
-            foreach (var obj in list)
+            foreach (var component in list)
             {
-                other = other + obj.ComponentName + " Ver." + obj.ComponentVersion.ToString() + "\n";
+                other = other + component.ComponentName + " Ver." + component.ComponentVersion.ToString() + "\n";
             }
 
             VersionText = string.Format("{0} Ver.{1}\r\n{2}\r\n[著作権]\r\n{3}\r\n\r\n[連絡先]\r\nhttp://vendor.example/\r\nsupport@vendor.example", assemblyTitleAttribute.Title, verno, other, assemblyCopyrightAttribute.Copyright);

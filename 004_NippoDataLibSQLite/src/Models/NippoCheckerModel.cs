@@ -33,8 +33,7 @@ namespace NippoDataLib.SQLite.Models
                 // Each checker is handed the same report and display setting before it runs.
                 checker.Value.NippoDataModel = this.NippoDataModel;
                 checker.Value.IsTimeVisible = this.IsTimeVisible;
-                var ret1 = checker.Value.Check();
-                if (!ret1)
+                if (!checker.Value.Check())
                 {
                     // Only failing checkers add their messages.
                     this.Messages.AddRange(checker.Value.Messages);

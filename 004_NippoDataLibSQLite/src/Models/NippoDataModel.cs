@@ -205,8 +205,7 @@ namespace NippoDataLib.SQLite.Models
         private void DeleteWork(DBWorkView itemWorkData)
         {
             var workQuery = new WorkDataQuery(DBConnector);
-            // The ID is cast to int before the delete call.
-            workQuery.DeleteWorkData((int)itemWorkData.ID);
+            workQuery.DeleteWorkData(itemWorkData.ID);
         }
 
         private void AddWork(DBWorkView itemWorkData)
@@ -344,24 +343,22 @@ namespace NippoDataLib.SQLite.Models
         /// </summary>
         public DBWorkView ReferenceAdd(long nippoID, DBWorkView selectedItem)
         {
-            var item = selectedItem;
-
-            var newWorkViw = new DBWorkView()
+            var newWorkView = new DBWorkView()
             {
                 NippoID = nippoID,
-                ContentType = item.ContentType,
-                GyomuDetail = item.GyomuDetail,
-                GyomuName = item.GyomuName,
-                IndentCount = item.IndentCount,
-                OutputFlag = item.OutputFlag,
+                ContentType = selectedItem.ContentType,
+                GyomuDetail = selectedItem.GyomuDetail,
+                GyomuName = selectedItem.GyomuName,
+                IndentCount = selectedItem.IndentCount,
+                OutputFlag = selectedItem.OutputFlag,
                 TimeBase = 0,
                 TimeOver = 0,
-                WorkLink = item.ID,
-                IsRestItem = item.IsRestItem
+                WorkLink = selectedItem.ID,
+                IsRestItem = selectedItem.IsRestItem
             };
 
-            WorkData.Add(newWorkViw);
-            return newWorkViw;
+            WorkData.Add(newWorkView);
+            return newWorkView;
         }
 
         public void LoadWorkLink(long workID, WorkLinkLoaded handler)
@@ -519,8 +516,8 @@ namespace NippoDataLib.SQLite.Models
             if (workView.WorkLink != null)
                 return workView.WorkLink;
 
-            var workData = new WorkDataQuery(DBConnector);
-            return workData.GetLastData(workView.ID, workView.NippoDate, workView.GyomuName);
+            var workQuery = new WorkDataQuery(DBConnector);
+            return workQuery.GetLastData(workView.ID, workView.NippoDate, workView.GyomuName);
         }
 
         /// <summary>
@@ -531,8 +528,8 @@ namespace NippoDataLib.SQLite.Models
         {
             // Hours are stored in hundredths; only items with OutputFlag above 0 count. Example:
             // 150 + 75 gives 2.25.
-            var retStr = WorkData.Where(data => data.OutputFlag > 0).Select(data => data.TimeBase).Sum();
-            return (decimal)retStr / new decimal(100);
+            var total = WorkData.Where(data => data.OutputFlag > 0).Select(data => data.TimeBase).Sum();
+            return total / new decimal(100);
         }
 
         /// <summary>
@@ -541,8 +538,8 @@ namespace NippoDataLib.SQLite.Models
         /// <returns></returns>
         public decimal GetTotalOverTime()
         {
-            var retStr = WorkData.Where(data => data.OutputFlag > 0).Select(data => data.TimeOver).Sum();
-            return (decimal)retStr/new decimal(100);
+            var total = WorkData.Where(data => data.OutputFlag > 0).Select(data => data.TimeOver).Sum();
+            return total/new decimal(100);
         }
 
 

@@ -61,7 +61,6 @@ namespace NippoDataLib.SQLite.Models
         public void Update(DateTime displayDate)
         {
             var ndQ = new NippoDataQuery(DBConnector);
-            var workQ = new WorkDataQuery(DBConnector);
 
             List<DBNippoTimeView> nippoTimeDatas = null;
 
@@ -90,15 +89,15 @@ namespace NippoDataLib.SQLite.Models
                 }
 
                 // Missing hours count as zero.
-                int? TimeBase = nippoItem.TimeBase == null ? 0 : nippoItem.TimeBase;
-                int? TimeOver = nippoItem.TimeOver == null ? 0 : nippoItem.TimeOver;
+                int? timeBase = nippoItem.TimeBase == null ? 0 : nippoItem.TimeBase;
+                int? timeOver = nippoItem.TimeOver == null ? 0 : nippoItem.TimeOver;
 
                 NippoItems.Add(new NippoListItemModel()
                 {
                     ID = nippoItem.ID,
                     Date = new DateTime().AddTicks(nippoItem.NippoDate),
                     WorkOverview = overView,
-                    WorkTime = ((decimal)TimeBase / new decimal(100)).ToString("0.00") + "H (" + ((decimal)TimeOver / new decimal(100)).ToString("0.00") + "H)",
+                    WorkTime = ((decimal)timeBase / new decimal(100)).ToString("0.00") + "H (" + ((decimal)timeOver / new decimal(100)).ToString("0.00") + "H)",
                 });
             }
         }

@@ -84,12 +84,12 @@ namespace NippoDataLib.SQLite.ViewModels
             }
         }
 
-        DelegateCommand _SearchCommand;
+        DelegateCommand _searchCommand;
         public DelegateCommand SearchCommand
         {
             get
             {
-                return _SearchCommand ?? (_SearchCommand = new DelegateCommand(ExecuteSearchCommand));
+                return _searchCommand ?? (_searchCommand = new DelegateCommand(ExecuteSearchCommand));
             }
         }
 

@@ -45,14 +45,14 @@ namespace NippoDataLib.SQLite.Core.Models
 
             // Subscribed only after loading, so the assignments above raise PropertyChanged
             // without triggering a save.
-            this.PropertyChanged += MailControlViewModel_PropertyChanged;
+            this.PropertyChanged += MailConfigModel_PropertyChanged;
         }
 
         /// <summary>
         /// Copies every property, not just the changed one, then saves, so each single change
         /// persists the whole set.
         /// </summary>
-        private void MailControlViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void MailConfigModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             Properties.MailSettings.Default.IsDirectSend = IsDirectSend;
             Properties.MailSettings.Default.SMTPServer = SMTPServer;
@@ -86,18 +86,18 @@ namespace NippoDataLib.SQLite.Core.Models
             }
         }
 
-        private bool _idDirectSend;
+        private bool _isDirectSend;
         public bool IsDirectSend
         {
             get
             {
-                return _idDirectSend;
+                return _isDirectSend;
             }
             set
             {
                 // SetProperty raises PropertyChanged only when the value differs, so assigning the
                 // same value does not save.
-                SetProperty(ref this._idDirectSend, value);
+                SetProperty(ref this._isDirectSend, value);
             }
         }
 
